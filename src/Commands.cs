@@ -140,7 +140,8 @@ namespace CB_Bottom_Cover
             var regex_merge = new Regex(@"^CB6-3_(MERGE|DIVERT).*_(L|R)");
             var regex_swbox = new Regex(@"^CB6-3_ST-W_.*?(\d{3,4})");
             var regex_swboxUpRight = new Regex(@"^CB6-3_ST-W-([A-Z]{2}).*?(\d{3,4})");
-            var regex_straight = new Regex(@"^CB6-3_(ST|INC|DEC|CROSS|ACC|DEC).*_(\d{3,4})_");
+            // ST-W is a side-wall box, matched below.
+            var regex_straight = new Regex(@"^CB6-3_(ST|INC|DEC|CROSS|ACC|DEC)(?!-W).*_(\d{3,4})_");
             var regex_curve = new Regex(@"^CB6-3_CURVE.*(\d{2})_(L|R)");
 
             if (regex_merge.IsMatch(name))

@@ -53,7 +53,7 @@ public class CommandsTests : IDisposable
         var covers = new[] { "CB6-3_COVER_DIVERT_R", "CB6-3_COVER_ST_1200", "CB6-3_COVER_CURVE_90_L", "CB6-3_COVER_ST-W_1200", "CB6-3_COVER_ST-W-UP_900" };
         AddCovers(covers);
         Run("ALL\n\n", out var references,
-            "CB6-3_DIVERT_A_R@L1", "CB6-3_INC_1200_A@L2", "CB6-3_CURVE_R500_90_L@L3", "CB6-3_ST-W_1200@L4", "CB6-3_ST-W-UP_900@L5");
+            "CB6-3_DIVERT_A_R@L1", "CB6-3_INC_1200_A@L2", "CB6-3_CURVE_R500_90_L@L3", "CB6-3_ST-W_1200_A@L4", "CB6-3_ST-W-UP_900_A@L5");
         Assert.Equal(covers, references.Skip(5).Select(r => r.Name));
         Func<BlockReference, string> place = r => r.Layer + " " + r.BlockTransform;
         Assert.Equal(references.Take(5).Select(place), references.Skip(5).Select(place));
