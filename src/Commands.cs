@@ -48,7 +48,7 @@ namespace CB_Bottom_Cover
             var dataBase = HostApplicationServices.WorkingDatabase;
             foreach (var item in selection)
             {
-                var name = Block_Functions.Block_Handler.GetBlockName(item, true);
+                var name = Block_Handler.GetBlockName(item, true);
 
                 var coverName = FindCoverFileName(name);
                 if (coverName == null)
