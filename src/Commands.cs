@@ -148,9 +148,9 @@ namespace CB_Bottom_Cover
             {
                 // Group 1 is MERGE or DIVERT, so "CB6-3_MERGE_X_L" gives
                 // "CB6-3_COVER_MERGE_L.dwg".
-                var num = regex_merge.Match(name).Groups[1].Value;
+                var kind = regex_merge.Match(name).Groups[1].Value;
                 var lr = regex_merge.Match(name).Groups[2].Value;
-                return string.Format("CB6-3_COVER_{0}_{1}.dwg", num, lr);
+                return string.Format("CB6-3_COVER_{0}_{1}.dwg", kind, lr);
             }
             else if (regex_straight.IsMatch(name))
             {
